@@ -238,17 +238,18 @@ namespace Torritix.TechHub.Plugins
         /// </summary>
         private float Next(PerformanceCounter pc, int retryCount = 0)
         {
+            var retriesRequested = retryCount > 0;
             do
             {
                 // Each call waits one second before sampling, so a counter with retryCount 3 can
-                // take up to five seconds. NextValue compares against the previous sample, and the
+                // take up to four seconds. NextValue compares against the previous sample, and the
                 // pause gives it an interval to measure.
                 Thread.Sleep(TimeSpan.FromSeconds(1)); // this is required from MSDN documentation
                 var val = pc.NextValue();
                 // A zero is returned at once when no retries were requested. Otherwise a zero is
                 // treated as possibly not yet settled and sampled again, since zero can also be a
                 // true reading.
-                if (retryCount == 0 || val != 0)
+                if (!retriesRequested || val != 0)
                 {
                     return val;
                 }
