@@ -89,7 +89,6 @@ namespace System.Management
                 {
                     JsonValueKind.String => property.Value.GetString(),
                     JsonValueKind.Number => property.Value.TryGetUInt64(out var number) ? number : (object)property.Value.GetDouble(),
-                    JsonValueKind.True or JsonValueKind.False => property.Value.GetBoolean(),
                     _ => null,
                 };
             }
