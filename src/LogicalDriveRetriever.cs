@@ -232,13 +232,14 @@ namespace Torritix.TechHub.Plugins
         }
 
         /// <summary>
-        /// Returns the next sample of the counter. With retryCount N, it takes up to N+1 paced
-        /// samples and then one unpaced sample. Callers run this once per counter per drive, so
+        /// Returns the next sample of the counter. With retryCount N, it takes one sample, then up to N+1
+        /// paced samples and then one unpaced sample. Callers run this once per counter per drive, so
         /// each drive costs at least one second per counter.
         /// </summary>
         private float Next(PerformanceCounter pc, int retryCount = 0)
         {
             var retriesRequested = retryCount > 0;
+            pc.NextValue(); // A computed counter returns zero on its first sample; this starts the interval.
             do
             {
                 // Each call waits one second before sampling, so a counter with retryCount 3 can

@@ -40,9 +40,9 @@ namespace Torritix.TechHub.Tests
                     "Win32_DiskDrive": [ { "Model": "Disk 0" } ]
                   },
                   "counters": { "LogicalDisk": { "C:": {
-                    "% Idle Time": [ 97.5 ], "Current Disk Queue Length": [ 3 ],
-                    "Avg. Disk Queue Length": [ 1.5 ], "Avg. Disk Read Queue Length": [ 0.5 ],
-                    "Avg. Disk Write Queue Length": [ 1 ], "Disk Read Bytes/sec": [ 4096 ],
+                    "% Idle Time": [ 0, 97.5 ], "Current Disk Queue Length": [ 3 ],
+                    "Avg. Disk Queue Length": [ 0, 1.5 ], "Avg. Disk Read Queue Length": [ 0, 0.5 ],
+                    "Avg. Disk Write Queue Length": [ 0, 1 ], "Disk Read Bytes/sec": [ 0, 4096 ],
                     "Disk Write Bytes/sec": [ 8192 ] } } }
                 }
                 """);
@@ -83,9 +83,9 @@ namespace Torritix.TechHub.Tests
                     "Win32_DiskDrive": []
                   },
                   "counters": { "LogicalDisk": { "E:": {
-                    "% Idle Time": [ 150 ], "Current Disk Queue Length": [ 0, 7 ],
+                    "% Idle Time": [ 150 ], "Current Disk Queue Length": [ 0, 0, 7 ],
                     "Avg. Disk Queue Length": [ 2 ], "Avg. Disk Read Queue Length": [ 1 ],
-                    "Disk Read Bytes/sec": [ 0, 0, 0, 0, 2048 ], "Disk Write Bytes/sec": [ 0, 512 ] } } }
+                    "Disk Read Bytes/sec": [ 0, 0, 0, 0, 0, 2048 ], "Disk Write Bytes/sec": [ 0, 0, 512 ] } } }
                 }
                 """)).Drive;
 
