@@ -150,7 +150,7 @@ namespace Torritix.TechHub.Plugins
         /// Returns null on a missing name or any exception, which the caller skips. The management
         /// object dictionary is passed in but not read here.
         /// </summary>
-        private LogicalDriveDynamicEx CreateLogicalDriveDynamicEx(ManagementObject m, Dictionary<string, List<ManagementObject>> mengObjDict)
+        private LogicalDriveDynamicEx CreateLogicalDriveDynamicEx(ManagementObject m, Dictionary<string, List<ManagementObject>> managementObjects)
         {
             try
             {
