@@ -112,7 +112,7 @@ namespace Torritix.TechHub.Plugins
                             drive.PercentIdleTime = (uint)Next(pc);
                             //The PercentIdleTime PerfCounter can be greater than 100.0% because it is a cumulative counter. 
                             //We only want to return Idle Time between 0% - 100%.
-                            drive.PercentIdleTime = drive?.PercentIdleTime > 100 ? 100 : drive?.PercentIdleTime;
+                            drive.PercentIdleTime = drive.PercentIdleTime > 100 ? 100 : drive.PercentIdleTime;
                             break;
                         case nameof(LogicalDriveDynamicInfo.CurrentDiskQueueLength):
                             drive.CurrentDiskQueueLength = (uint)Next(pc);
@@ -154,7 +154,7 @@ namespace Torritix.TechHub.Plugins
         {
             try
             {
-                var driveName = m.GetValueOrDefault("Name", (string)null!);
+                var driveName = m.GetValueOrDefault("Name", (string)null);
                 if (string.IsNullOrEmpty(driveName))
                 {
                     _log.Error("Failure during the collection of Logical Drives.").Debug("Somehow the name of this drive is empty or null, cannot proceed.");
